@@ -355,7 +355,7 @@ namespace TorvoRo
 				if (numOfPoints > 0)
 				{
 					Array.Resize(ref pointArr, numOfPoints);
-					Int32 iPos = pPoint.ToInt32();
+					Int64 iPos = pPoint.ToInt64();
 					for (Int32 i = 0; i < numOfPoints; i++)
 					{
 						EdiINetVertexStc stcPoint = new EdiINetVertexStc();
@@ -631,7 +631,7 @@ namespace TorvoRo
 				}
 
 				Array.Resize(ref SystematicsArr, iSystCount);
-				Int32 iPos = pSystematics.ToInt32();
+				Int64 iPos = pSystematics.ToInt64();
 				csLogMessage = "Systematyka: \n";
 				for (Int32 i = 0; i < iSystCount; i++)
 				{
@@ -714,7 +714,7 @@ namespace TorvoRo
 				{
 					csLogMessage = "Lista plików: \n";
 					Array.Resize(ref FileList, iFileCount);
-					Int32 iPos = paFileList.ToInt32();
+					Int64 iPos = paFileList.ToInt64();
 					for (Int32 i = 0; i < iFileCount; i++)
 					{
 						EdiINetDocStc stcFile = new EdiINetDocStc();
@@ -803,7 +803,7 @@ namespace TorvoRo
 				if (iLength > 0)
 				{
 					Array.Resize(ref vBuffer, iLength);
-					Int32 iPos = pBuffer.ToInt32();
+					Int64 iPos = pBuffer.ToInt64();
 					for (Int32 i = 0; i < iLength; i++)
 					{
 						vBuffer[i] = (Byte) Marshal.PtrToStructure(new IntPtr(iPos), typeof(Byte));
@@ -883,7 +883,7 @@ namespace TorvoRo
 				{
 					csLogMessage = "AttrArr:\n";
 					Array.Resize(ref AttrArr, iAttrCount);
-					Int32 iPos = paAttr.ToInt32();
+					Int64 iPos = paAttr.ToInt64();
 					for (Int32 i = 0; i < iAttrCount; i++)
 					{
 						EdiFreeReportAttrStc attrStc = new EdiFreeReportAttrStc();
@@ -943,7 +943,7 @@ namespace TorvoRo
 			csLogMessage += "Idr: \n";
 			Int32 iIdrCount = 0;
 			IntPtr paIdr = IntPtr.Zero;
-			Int32 iPos = 0;
+			Int64 iPos = 0;
 			if ((Idr != null) && (Idr.Length > 0))
 			{
 				iIdrCount = Idr.Length;
@@ -954,7 +954,7 @@ namespace TorvoRo
 					if (i == 0)
 					{
 						paIdr = Marshal.AllocCoTaskMem(iIdrCount * Marshal.SizeOf(stcIdr));
-						iPos = paIdr.ToInt32();
+						iPos = paIdr.ToInt64();
 					}
 					Marshal.StructureToPtr(stcIdr, new IntPtr(iPos), false);
 					iPos += Marshal.SizeOf(stcIdr);
@@ -979,7 +979,7 @@ namespace TorvoRo
 					if (i == 0)
 					{
 						paAttr = Marshal.AllocCoTaskMem(iAttrCount * Marshal.SizeOf(stcAttr));
-						iPos = paAttr.ToInt32();
+						iPos = paAttr.ToInt64();
 					}
 					Marshal.StructureToPtr(stcAttr, new IntPtr(iPos), false);
 					iPos += Marshal.SizeOf(stcAttr);
@@ -1070,7 +1070,7 @@ namespace TorvoRo
 			ReportNamesArr = null;
 			
 			IntPtr paIdr = IntPtr.Zero;
-			Int32 iPos = 0;
+			Int64 iPos = 0;
 			Int32 iCodesCount = 0;
 			if ((CodeArr != null) && (CodeArr.Length > 0))
 			{
@@ -1083,7 +1083,7 @@ namespace TorvoRo
 					if (i == 0)
 					{
 						paIdr = Marshal.AllocCoTaskMem(iCodesCount * Marshal.SizeOf(stcIdr));
-						iPos = paIdr.ToInt32();
+						iPos = paIdr.ToInt64();
 					}
 					stcIdr.m_csValue = CodeArr[i];
 					Marshal.StructureToPtr(stcIdr, new IntPtr(iPos), false);
@@ -1121,7 +1121,7 @@ namespace TorvoRo
 				{
 					csLogMessage = "Lista raportów:\n";
 					Array.Resize(ref ReportNamesArr, iNamesCount);
-					iPos = pNamesArr.ToInt32();
+					iPos = pNamesArr.ToInt64();
 					for (Int32 i = 0; i < iNamesCount; i++)
 					{
 						EdiValueStc stcIdr = new EdiValueStc();
@@ -1318,7 +1318,7 @@ namespace TorvoRo
 				{
 					csLogMessage = "Lista transformacji:\n";
 					Array.Resize(ref TransformNameArr, iNamesCount);
-					Int32 iPos = pNamesArr.ToInt32();
+					Int64 iPos = pNamesArr.ToInt64();
 					for (Int32 i = 0; i < iNamesCount; i++)
 					{
 						EdiValueStc stcTemp = new EdiValueStc();
@@ -1413,7 +1413,7 @@ namespace TorvoRo
 					csLogMessage = "SectionName: " + SectionName + "\n";
 					csLogMessage += "PunktySekcji:\n";
 					Array.Resize(ref SectionArr, iSectionCount);
-					Int32 iPos = pSectionArr.ToInt32();
+					Int64 iPos = pSectionArr.ToInt64();
 					for (Int32 i = 0; i < iSectionCount; i++)
 					{
 						EdiINetVertexStc stcStelementSectionPoint = new EdiINetVertexStc();

@@ -8,5 +8,6 @@ namespace TorvoRo
 	{
 		static public ConnectPool g_ConnectPool = null;
 		static public CLogger     g_Logger = null;
+		static public CMapaConfig g_MainConfig = null;
 	}
 }

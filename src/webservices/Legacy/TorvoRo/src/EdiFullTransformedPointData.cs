@@ -66,7 +66,7 @@ namespace TorvoRo
                     {
                         System.Array.Resize(ref Data, m_Data.m_iTransformedSize);
                         System.IntPtr pPtr = m_Data.m_pTransformedArr;
-                        int ptrAddress = pPtr.ToInt32();
+                        System.Int64 ptrAddress = pPtr.ToInt64();
 
                         for (int i = 0; i < m_Data.m_iTransformedSize; i++)
                         {
@@ -100,7 +100,7 @@ namespace TorvoRo
                         EdiTransformedPointDataStc[] TransfArr = new EdiTransformedPointDataStc[value.Length];
                         System.IntPtr ptr = Marshal.AllocCoTaskMem(Marshal.SizeOf(TransfArr[0]) * value.Length);
 
-                        int ptrAddress = ptr.ToInt32();
+                        System.Int64 ptrAddress = ptr.ToInt64();
                         for (int i = 0; i < value.Length; i++)
                         {
                             System.IntPtr pPtr = new System.IntPtr(ptrAddress);

@@ -1,0 +1,1 @@
+<%@ Application Inherits="TorvoRo.Global" Language="C#" %>
