@@ -1,2 +1,313 @@
 // Stand-in for the map system's native core CoordSystemCore.dll, built as libCoordSystemCore.so.
-// Its entry points follow the DllImport signatures in src/TorvoRo/ws_CoordSystem.cs.
+// Its entry points follow the DllImport signatures in src/TorvoRo/ws_CoordSystem.cs: ANSI strings, results
+// allocated with malloc (the C# side frees them), structs packed to 1 byte, each returned struct with its size set.
+// The connection handle pDB is the map database folder (see stubs/CoordSystemCore/Mapa).
+#include <algorithm>
+#include <cmath>
+#include <cstdio>
+#include <cstdlib>
+#include <cstring>
+#include <fstream>
+#include <stdexcept>
+#include <string>
+#include <utility>
+#include <vector>
+
+#pragma pack(push, 1)
+struct IOSRFullErrorDataStc { int m_iRetCode; char m_csMessage[512]; };
+struct EdiINetVertexStc { int iSize; double m_dfX; double m_dfY; };
+#pragma pack(pop)
+
+typedef std::vector<std::pair<std::string, std::string>> IniSection;
+typedef std::vector<std::pair<std::string, IniSection>> IniFile;
+
+static void CopyText(char* pDst, size_t iSize, const std::string& csText)
+{
+    strncpy(pDst, csText.c_str(), iSize - 1);
+    pDst[iSize - 1] = 0;
+}
+
+static char* NewText(const std::string& csText)
+{
+    char* pText = (char*)malloc(csText.size() + 1);
+    memcpy(pText, csText.c_str(), csText.size() + 1);
+    return pText;
+}
+
+template <class T> static T* NewArray(size_t iCount)
+{
+    return (T*)calloc(iCount ? iCount : 1, sizeof(T));
+}
+
+static std::string Trim(const std::string& csText)
+{
+    size_t iBegin = csText.find_first_not_of(" \t\r\n");
+    size_t iEnd = csText.find_last_not_of(" \t\r\n");
+    return iBegin == std::string::npos ? "" : csText.substr(iBegin, iEnd - iBegin + 1);
+}
+
+static std::vector<std::string> Split(const std::string& csText, char cSep)
+{
+    std::vector<std::string> aParts;
+    size_t iPos = 0, iNext;
+    while ((iNext = csText.find(cSep, iPos)) != std::string::npos)
+    {
+        aParts.push_back(Trim(csText.substr(iPos, iNext - iPos)));
+        iPos = iNext + 1;
+    }
+    aParts.push_back(Trim(csText.substr(iPos)));
+    return aParts;
+}
+
+// the file's lines, trimmed, without empty lines and # comments
+static std::vector<std::string> ReadLines(const std::string& csPath)
+{
+    std::ifstream inFile(csPath);
+    if (!inFile)
+        throw std::runtime_error("Nie można otworzyć pliku " + csPath);
+    std::vector<std::string> aLines;
+    std::string csLine;
+    while (std::getline(inFile, csLine))
+        if (!Trim(csLine).empty() && Trim(csLine)[0] != '#')
+            aLines.push_back(Trim(csLine));
+    return aLines;
+}
+
+static IniFile ReadIni(const std::string& csPath)
+{
+    IniFile Ini;
+    for (const std::string& csLine : ReadLines(csPath))
+    {
+        size_t iEq = csLine.find('=');
+        if (csLine[0] == '[')
+            Ini.push_back({Trim(csLine.substr(1, csLine.find(']') - 1)), IniSection()});
+        else if (!Ini.empty() && iEq != std::string::npos)
+            Ini.back().second.push_back({Trim(csLine.substr(0, iEq)), Trim(csLine.substr(iEq + 1))});
+    }
+    return Ini;
+}
+
+static const IniSection* FindSection(const IniFile& Ini, const std::string& csName)
+{
+    for (const auto& Section : Ini)
+        if (Section.first == csName)
+            return &Section.second;
+    return nullptr;
+}
+
+static const std::string* FindKey(const IniSection* pSection, const std::string& csKey)
+{
+    if (pSection)
+        for (const auto& Entry : *pSection)
+            if (Entry.first == csKey)
+                return &Entry.second;
+    return nullptr;
+}
+
+// ---------------------------------------------------------------- map sections
+struct Mapa
+{
+    std::string m_csFolder;
+    IniFile m_Ini;
+    double m_dfSectionX, m_dfSectionY;
+
+    explicit Mapa(const char* pDB) : m_csFolder(pDB ? pDB : ""), m_Ini(ReadIni(m_csFolder + "/Mapa.ini"))
+    {
+        m_dfSectionX = atof(Get("SekcjaX").c_str());
+        m_dfSectionY = atof(Get("SekcjaY").c_str());
+    }
+
+    std::string Get(const std::string& csKey) const
+    {
+        const std::string* pValue = FindKey(FindSection(m_Ini, "Mapa"), csKey);
+        if (!pValue)
+            throw std::runtime_error("Brak klucza " + csKey + " w Mapa.ini");
+        return *pValue;
+    }
+
+    void CheckScale(int iScale) const
+    {
+        for (const std::string& csScale : Split(Get("Skale"), ','))
+            if (atoi(csScale.c_str()) == iScale)
+                return;
+        throw std::runtime_error("Skala 1:" + std::to_string(iScale) + " nie występuje w mapie");
+    }
+
+    // section size in metres along X and Y at the scale 1:iScale
+    double SectionDX(int iScale) const { CheckScale(iScale); return m_dfSectionX * iScale / 1000.0; }
+    double SectionDY(int iScale) const { CheckScale(iScale); return m_dfSectionY * iScale / 1000.0; }
+
+    long SectionI(double dfX, int iScale) const { return (long)std::floor(dfX / SectionDX(iScale)); }
+    long SectionJ(double dfY, int iScale) const { return (long)std::floor(dfY / SectionDY(iScale)); }
+};
+
+static std::string Emblem(int iScale, long iI, long iJ)
+{
+    return std::to_string(iScale) + "." + std::to_string(iI) + "." + std::to_string(iJ);
+}
+
+static std::string PointEmblem(const Mapa& Map, double dfX, double dfY, int iScale)
+{
+    return Emblem(iScale, Map.SectionI(dfX, iScale), Map.SectionJ(dfY, iScale));
+}
+
+// the 4 corners of a section, counter-clockwise from its lowest X and Y
+static EdiINetVertexStc* SectionCorners(const Mapa& Map, int iScale, long iI, long iJ)
+{
+    double dfDX = Map.SectionDX(iScale), dfDY = Map.SectionDY(iScale);
+    const int aiCornerI[4] = {0, 0, 1, 1}, aiCornerJ[4] = {0, 1, 1, 0};
+    EdiINetVertexStc* pCorners = NewArray<EdiINetVertexStc>(4);
+    for (int k = 0; k < 4; k++)
+        pCorners[k] = {(int)sizeof(EdiINetVertexStc), (iI + aiCornerI[k]) * dfDX, (iJ + aiCornerJ[k]) * dfDY};
+    return pCorners;
+}
+
+static bool PointInPolygon(double dfX, double dfY, const EdiINetVertexStc* pPoints, int iPoints)
+{
+    bool bInside = false;
+    for (int i = 0, j = iPoints - 1; i < iPoints; j = i++)
+    {
+        const EdiINetVertexStc &A = pPoints[i], &B = pPoints[j];
+        if ((A.m_dfY > dfY) != (B.m_dfY > dfY)
+            && dfX < (B.m_dfX - A.m_dfX) * (dfY - A.m_dfY) / (B.m_dfY - A.m_dfY) + A.m_dfX)
+            bInside = !bInside;
+    }
+    return bInside;
+}
+
+struct Bounds
+{
+    double m_dfMinX, m_dfMaxX, m_dfMinY, m_dfMaxY;
+
+    Bounds(const EdiINetVertexStc* pPoints, int iPoints)
+        : m_dfMinX(pPoints[0].m_dfX), m_dfMaxX(pPoints[0].m_dfX), m_dfMinY(pPoints[0].m_dfY), m_dfMaxY(pPoints[0].m_dfY)
+    {
+        for (int k = 1; k < iPoints; k++)
+        {
+            m_dfMinX = std::min(m_dfMinX, pPoints[k].m_dfX);
+            m_dfMaxX = std::max(m_dfMaxX, pPoints[k].m_dfX);
+            m_dfMinY = std::min(m_dfMinY, pPoints[k].m_dfY);
+            m_dfMaxY = std::max(m_dfMaxY, pPoints[k].m_dfY);
+        }
+    }
+};
+
+static double Cross(const EdiINetVertexStc& O, const EdiINetVertexStc& A, const EdiINetVertexStc& B)
+{
+    return (A.m_dfX - O.m_dfX) * (B.m_dfY - O.m_dfY) - (A.m_dfY - O.m_dfY) * (B.m_dfX - O.m_dfX);
+}
+
+static bool SegmentsCross(const EdiINetVertexStc& A, const EdiINetVertexStc& B, const EdiINetVertexStc& C, const EdiINetVertexStc& D)
+{
+    return Cross(A, B, C) * Cross(A, B, D) < 0 && Cross(C, D, A) * Cross(C, D, B) < 0;
+}
+
+// a polygon vertex inside the section, a section corner inside the polygon, or crossing edges
+static bool SectionOverlaps(const Mapa& Map, int iScale, long iI, long iJ, const EdiINetVertexStc* pPoints, int iPoints)
+{
+    for (int k = 0; k < iPoints; k++)
+        if (Map.SectionI(pPoints[k].m_dfX, iScale) == iI && Map.SectionJ(pPoints[k].m_dfY, iScale) == iJ)
+            return true;
+    EdiINetVertexStc* pCorners = SectionCorners(Map, iScale, iI, iJ);
+    bool bOverlaps = false;
+    for (int c = 0; c < 4 && !bOverlaps; c++)
+    {
+        bOverlaps = PointInPolygon(pCorners[c].m_dfX, pCorners[c].m_dfY, pPoints, iPoints);
+        for (int k = 0; k < iPoints && !bOverlaps; k++)
+            bOverlaps = SegmentsCross(pCorners[c], pCorners[(c + 1) % 4], pPoints[k], pPoints[(k + 1) % iPoints]);
+    }
+    free(pCorners);
+    return bOverlaps;
+}
+
+// ---------------------------------------------------------------- entry points
+// Runs an entry point's body: 0 and m_iRetCode 0 on success, 1 and the message on failure.
+template <class F> static int CoreEntry(IOSRFullErrorDataStc* pErr, F fBody)
+{
+    try
+    {
+        fBody();
+        pErr->m_iRetCode = 0;
+        pErr->m_csMessage[0] = 0;
+        return 0;
+    }
+    catch (const std::exception& p_Exc)
+    {
+        pErr->m_iRetCode = 1;
+        CopyText(pErr->m_csMessage, sizeof(pErr->m_csMessage), p_Exc.what());
+        return 1;
+    }
+}
+
+extern "C" {
+
+int GIWebGetSectionSize(int iIdx, const char* pDB, double* pXSize, double* pYSize, IOSRFullErrorDataStc* pErr)
+{
+    *pXSize = *pYSize = 0;
+    return CoreEntry(pErr, [&] {
+        Mapa Map(pDB);
+        *pXSize = Map.m_dfSectionX;
+        *pYSize = Map.m_dfSectionY;
+    });
+}
+
+int GIWebMapName(int iIdx, const char* pDB, EdiINetVertexStc* pPoint, int iScale, char** pMapName, IOSRFullErrorDataStc* pErr)
+{
+    *pMapName = nullptr;
+    return CoreEntry(pErr, [&] {
+        Mapa Map(pDB);
+        *pMapName = NewText(PointEmblem(Map, pPoint->m_dfX, pPoint->m_dfY, iScale));
+    });
+}
+
+int GIWebGetVertex(int iIdx, const char* pDB, const char* pMapName, EdiINetVertexStc** pPoints, int* pCount, IOSRFullErrorDataStc* pErr)
+{
+    *pPoints = nullptr;
+    *pCount = 0;
+    return CoreEntry(pErr, [&] {
+        Mapa Map(pDB);
+        int iScale = 0, iEnd = -1;
+        long iI = 0, iJ = 0;
+        std::string csName = pMapName ? pMapName : "";
+        if (sscanf(csName.c_str(), "%d.%ld.%ld%n", &iScale, &iI, &iJ, &iEnd) != 3 || iEnd != (int)csName.size())
+            throw std::runtime_error("Niepoprawne godło sekcji: " + csName);
+        *pPoints = SectionCorners(Map, iScale, iI, iJ);
+        *pCount = 4;
+    });
+}
+
+int GIWebGetMapEmblemArrFromArea(int iIdx, const char* pDB, EdiINetVertexStc* pPoints, int iPoints, int iScale, char** pEmblems, IOSRFullErrorDataStc* pErr)
+{
+    *pEmblems = nullptr;
+    return CoreEntry(pErr, [&] {
+        Mapa Map(pDB);
+        if (iPoints < 3)
+            throw std::runtime_error("Wielobok musi mieć co najmniej 3 punkty");
+        Bounds Box(pPoints, iPoints);
+        std::string csEmblems;
+        for (long iI = Map.SectionI(Box.m_dfMinX, iScale); iI <= Map.SectionI(Box.m_dfMaxX, iScale); iI++)
+            for (long iJ = Map.SectionJ(Box.m_dfMinY, iScale); iJ <= Map.SectionJ(Box.m_dfMaxY, iScale); iJ++)
+                if (SectionOverlaps(Map, iScale, iI, iJ, pPoints, iPoints))
+                    csEmblems += (csEmblems.empty() ? "" : "\n") + Emblem(iScale, iI, iJ);
+        *pEmblems = NewText(csEmblems);
+    });
+}
+
+int GIWebGetSectionNeighbour(int iIdx, const char* pDB, EdiINetVertexStc* pPoints, int iPoints, int iScale, int iDir, char** pMapName, IOSRFullErrorDataStc* pErr)
+{
+    *pMapName = nullptr;
+    return CoreEntry(pErr, [&] {
+        Mapa Map(pDB);
+        // N, NE, E, SE, S, SW, W, NW: X grows to the north, Y to the east
+        const int aiStepI[8] = {1, 1, 0, -1, -1, -1, 0, 1}, aiStepJ[8] = {0, 1, 1, 1, 0, -1, -1, -1};
+        if (iDir < 0 || iDir > 7)
+            throw std::runtime_error("Niepoprawny kierunek: " + std::to_string(iDir));
+        if (iPoints < 1)
+            throw std::runtime_error("Brak punktów wieloboku");
+        Bounds Box(pPoints, iPoints);
+        *pMapName = NewText(Emblem(iScale, Map.SectionI((Box.m_dfMinX + Box.m_dfMaxX) / 2, iScale) + aiStepI[iDir],
+                                   Map.SectionJ((Box.m_dfMinY + Box.m_dfMaxY) / 2, iScale) + aiStepJ[iDir]));
+    });
+}
+
+}

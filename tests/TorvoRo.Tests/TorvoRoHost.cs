@@ -27,6 +27,17 @@ namespace TorvoRo.Tests
 
         internal TorvoRoHost() : this(m_csShippedConfig) { }
 
+        // a polygon from X, Y pairs
+        internal static EdiINetVertex[] Points(params double[] adfXY)
+        {
+            EdiINetVertex[] aPoints = new EdiINetVertex[adfXY.Length / 2];
+            for (int i = 0; i < aPoints.Length; i++)
+            {
+                aPoints[i] = new EdiINetVertex { dfX = adfXY[2 * i], dfY = adfXY[2 * i + 1] };
+            }
+            return aPoints;
+        }
+
         public new void Dispose()
         {
             Application_End(this, EventArgs.Empty);
