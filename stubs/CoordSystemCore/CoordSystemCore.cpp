@@ -8,14 +8,23 @@
 #include <cstdlib>
 #include <cstring>
 #include <fstream>
+#include <memory>
 #include <stdexcept>
 #include <string>
 #include <utility>
 #include <vector>
+#include <proj.h>
 
 #pragma pack(push, 1)
 struct IOSRFullErrorDataStc { int m_iRetCode; char m_csMessage[512]; };
 struct EdiINetVertexStc { int iSize; double m_dfX; double m_dfY; };
+struct EdiValueStc { char m_csValue[128]; };
+struct EdiTransformedPointDataStc { int m_iSize; double m_dfX; double m_dfY; char m_csName[32]; char m_csDescription[128]; };
+struct EdiFullTransformedPointDataStc
+{
+    int m_iSize; double m_dfB; double m_dfL; char m_csSpheroidName[32];
+    EdiTransformedPointDataStc* m_pTransformedArr; int m_iTransformedSize;
+};
 #pragma pack(pop)
 
 typedef std::vector<std::pair<std::string, std::string>> IniSection;
@@ -34,9 +43,20 @@ static char* NewText(const std::string& csText)
     return pText;
 }
 
-template <class T> static T* NewArray(size_t iCount)
+template <class T> static T* NewArray(const std::vector<T>& aItems)
 {
-    return (T*)calloc(iCount ? iCount : 1, sizeof(T));
+    T* pItems = (T*)malloc(std::max<size_t>(aItems.size(), 1) * sizeof(T));
+    std::copy(aItems.begin(), aItems.end(), pItems);
+    return pItems;
+}
+
+// a malloc'd array of EdiValueStc holding the texts
+static EdiValueStc* NewValues(const std::vector<std::string>& aTexts)
+{
+    std::vector<EdiValueStc> aValues(aTexts.size());
+    for (size_t i = 0; i < aTexts.size(); i++)
+        CopyText(aValues[i].m_csValue, sizeof(aValues[i].m_csValue), aTexts[i]);
+    return NewArray(aValues);
 }
 
 static std::string Trim(const std::string& csText)
@@ -152,14 +172,14 @@ static std::string PointEmblem(const Mapa& Map, double dfX, double dfY, int iSca
 }
 
 // the 4 corners of a section, counter-clockwise from its lowest X and Y
-static EdiINetVertexStc* SectionCorners(const Mapa& Map, int iScale, long iI, long iJ)
+static std::vector<EdiINetVertexStc> SectionCorners(const Mapa& Map, int iScale, long iI, long iJ)
 {
     double dfDX = Map.SectionDX(iScale), dfDY = Map.SectionDY(iScale);
     const int aiCornerI[4] = {0, 0, 1, 1}, aiCornerJ[4] = {0, 1, 1, 0};
-    EdiINetVertexStc* pCorners = NewArray<EdiINetVertexStc>(4);
+    std::vector<EdiINetVertexStc> aCorners;
     for (int k = 0; k < 4; k++)
-        pCorners[k] = {(int)sizeof(EdiINetVertexStc), (iI + aiCornerI[k]) * dfDX, (iJ + aiCornerJ[k]) * dfDY};
-    return pCorners;
+        aCorners.push_back({(int)sizeof(EdiINetVertexStc), (iI + aiCornerI[k]) * dfDX, (iJ + aiCornerJ[k]) * dfDY});
+    return aCorners;
 }
 
 static bool PointInPolygon(double dfX, double dfY, const EdiINetVertexStc* pPoints, int iPoints)
@@ -208,16 +228,53 @@ static bool SectionOverlaps(const Mapa& Map, int iScale, long iI, long iJ, const
     for (int k = 0; k < iPoints; k++)
         if (Map.SectionI(pPoints[k].m_dfX, iScale) == iI && Map.SectionJ(pPoints[k].m_dfY, iScale) == iJ)
             return true;
-    EdiINetVertexStc* pCorners = SectionCorners(Map, iScale, iI, iJ);
+    std::vector<EdiINetVertexStc> aCorners = SectionCorners(Map, iScale, iI, iJ);
     bool bOverlaps = false;
     for (int c = 0; c < 4 && !bOverlaps; c++)
     {
-        bOverlaps = PointInPolygon(pCorners[c].m_dfX, pCorners[c].m_dfY, pPoints, iPoints);
+        bOverlaps = PointInPolygon(aCorners[c].m_dfX, aCorners[c].m_dfY, pPoints, iPoints);
         for (int k = 0; k < iPoints && !bOverlaps; k++)
-            bOverlaps = SegmentsCross(pCorners[c], pCorners[(c + 1) % 4], pPoints[k], pPoints[(k + 1) % iPoints]);
+            bOverlaps = SegmentsCross(aCorners[c], aCorners[(c + 1) % 4], pPoints[k], pPoints[(k + 1) % iPoints]);
     }
-    free(pCorners);
     return bOverlaps;
+}
+
+// ---------------------------------------------------------------- coordinate systems (PROJ)
+// Points keep the Polish order X (northing), Y (easting): the axis order of the map's CRSs.
+typedef std::unique_ptr<PJ, PJ* (*)(PJ*)> ProjObject;
+
+struct ProjContext
+{
+    PJ_CONTEXT* m_pCtx;
+
+    ProjContext() : m_pCtx(proj_context_create()) { proj_log_level(m_pCtx, PJ_LOG_NONE); }
+    ~ProjContext() { proj_context_destroy(m_pCtx); }
+
+    ProjObject Crs(const Mapa& Map, const std::string& csName) const
+    {
+        const std::string* pCrs = FindKey(FindSection(Map.m_Ini, "Uklady"), csName);
+        PJ* pObject = pCrs ? proj_create(m_pCtx, pCrs->c_str()) : nullptr;
+        if (!pObject)
+            throw std::runtime_error("Nieznany układ współrzędnych: " + csName);
+        return ProjObject(pObject, proj_destroy);
+    }
+
+    // nullptr when PROJ has no transformation
+    ProjObject Transformation(const PJ* pSrc, const PJ* pDst) const
+    {
+        return ProjObject(proj_create_crs_to_crs_from_pj(m_pCtx, pSrc, pDst, nullptr, nullptr), proj_destroy);
+    }
+};
+
+static void Transform(const ProjObject& Transformation, double& dfX, double& dfY)
+{
+    if (!Transformation)
+        throw std::runtime_error("Brak transformacji między układami");
+    PJ_COORD Coord = proj_trans(Transformation.get(), PJ_FWD, proj_coord(dfX, dfY, 0, 0));
+    if (!std::isfinite(Coord.v[0]) || !std::isfinite(Coord.v[1]))
+        throw std::runtime_error("Transformacja punktu nie powiodła się");
+    dfX = Coord.v[0];
+    dfY = Coord.v[1];
 }
 
 // ---------------------------------------------------------------- entry points
@@ -271,7 +328,7 @@ int GIWebGetVertex(int iIdx, const char* pDB, const char* pMapName, EdiINetVerte
         std::string csName = pMapName ? pMapName : "";
         if (sscanf(csName.c_str(), "%d.%ld.%ld%n", &iScale, &iI, &iJ, &iEnd) != 3 || iEnd != (int)csName.size())
             throw std::runtime_error("Niepoprawne godło sekcji: " + csName);
-        *pPoints = SectionCorners(Map, iScale, iI, iJ);
+        *pPoints = NewArray(SectionCorners(Map, iScale, iI, iJ));
         *pCount = 4;
     });
 }
@@ -307,6 +364,80 @@ int GIWebGetSectionNeighbour(int iIdx, const char* pDB, EdiINetVertexStc* pPoint
         Bounds Box(pPoints, iPoints);
         *pMapName = NewText(Emblem(iScale, Map.SectionI((Box.m_dfMinX + Box.m_dfMaxX) / 2, iScale) + aiStepI[iDir],
                                    Map.SectionJ((Box.m_dfMinY + Box.m_dfMaxY) / 2, iScale) + aiStepJ[iDir]));
+    });
+}
+
+int WebEDIGetTrasformSystemList(int iIdx, const char* pDB, const char* pBaseName, EdiValueStc** pNames, int* pCount, IOSRFullErrorDataStc* pErr)
+{
+    *pNames = nullptr;
+    *pCount = 0;
+    return CoreEntry(pErr, [&] {
+        Mapa Map(pDB);
+        ProjContext Proj;
+        std::string csBase = pBaseName ? pBaseName : "";
+        ProjObject Base = Proj.Crs(Map, csBase);
+        std::vector<std::string> aNames;
+        for (const auto& System : *FindSection(Map.m_Ini, "Uklady"))
+        {
+            ProjObject Other = Proj.Crs(Map, System.first);
+            if (System.first != csBase && Proj.Transformation(Base.get(), Other.get()) && Proj.Transformation(Other.get(), Base.get()))
+                aNames.push_back(System.first);
+        }
+        *pNames = NewValues(aNames);
+        *pCount = (int)aNames.size();
+    });
+}
+
+int WebEDIGetTransformedMapEmblemAndSection(int iIdx, const char* pDB, EdiINetVertexStc* pPoint, int iScale, const char* pSrcName, const char* pDstName,
+                                            char** pEmblem, EdiINetVertexStc** pSection, int* pCount, IOSRFullErrorDataStc* pErr)
+{
+    *pEmblem = nullptr;
+    *pSection = nullptr;
+    *pCount = 0;
+    return CoreEntry(pErr, [&] {
+        Mapa Map(pDB);
+        ProjContext Proj;
+        ProjObject Src = Proj.Crs(Map, pSrcName ? pSrcName : ""), Dst = Proj.Crs(Map, pDstName ? pDstName : "");
+        double dfX = pPoint->m_dfX, dfY = pPoint->m_dfY;
+        Transform(Proj.Transformation(Src.get(), Dst.get()), dfX, dfY);
+        std::string csEmblem = PointEmblem(Map, dfX, dfY, iScale);
+        *pSection = NewArray(SectionCorners(Map, iScale, Map.SectionI(dfX, iScale), Map.SectionJ(dfY, iScale)));
+        *pCount = 4;
+        *pEmblem = NewText(csEmblem);
+    });
+}
+
+int WebEDIGetXYTransformedToAllCoordSystems(int iIdx, const char* pDB, EdiINetVertexStc* pPoint, const char* pTargetName,
+                                            EdiFullTransformedPointDataStc* pTarget, IOSRFullErrorDataStc* pErr)
+{
+    memset(pTarget, 0, sizeof(*pTarget));
+    return CoreEntry(pErr, [&] {
+        Mapa Map(pDB);
+        ProjContext Proj;
+        ProjObject Own = Proj.Crs(Map, Map.Get("Uklad")), Target = Proj.Crs(Map, pTargetName ? pTargetName : "");
+        ProjObject Datum(proj_crs_get_geodetic_crs(Proj.m_pCtx, Target.get()), proj_destroy);
+        ProjObject Ellipsoid(proj_get_ellipsoid(Proj.m_pCtx, Datum.get()), proj_destroy);
+        // normalised for visualisation: easting, northing in and longitude, latitude out
+        ProjObject ToDatum = Proj.Transformation(Own.get(), Datum.get());
+        ProjObject ToDatumLonLat(ToDatum ? proj_normalize_for_visualization(Proj.m_pCtx, ToDatum.get()) : nullptr, proj_destroy);
+        double dfL = pPoint->m_dfY, dfB = pPoint->m_dfX;
+        Transform(ToDatumLonLat, dfL, dfB);
+        std::vector<EdiTransformedPointDataStc> aPoints;
+        for (const auto& System : *FindSection(Map.m_Ini, "Uklady"))
+        {
+            ProjObject Crs = Proj.Crs(Map, System.first);
+            EdiTransformedPointDataStc Point = {(int)sizeof(EdiTransformedPointDataStc), pPoint->m_dfX, pPoint->m_dfY, "", ""};
+            Transform(Proj.Transformation(Own.get(), Crs.get()), Point.m_dfX, Point.m_dfY);
+            CopyText(Point.m_csName, sizeof(Point.m_csName), System.first);
+            CopyText(Point.m_csDescription, sizeof(Point.m_csDescription), proj_get_name(Crs.get()));
+            aPoints.push_back(Point);
+        }
+        pTarget->m_iSize = sizeof(EdiFullTransformedPointDataStc);
+        pTarget->m_pTransformedArr = NewArray(aPoints);
+        pTarget->m_iTransformedSize = (int)aPoints.size();
+        pTarget->m_dfB = dfB;
+        pTarget->m_dfL = dfL;
+        CopyText(pTarget->m_csSpheroidName, sizeof(pTarget->m_csSpheroidName), Ellipsoid ? proj_get_name(Ellipsoid.get()) : "");
     });
 }
 
