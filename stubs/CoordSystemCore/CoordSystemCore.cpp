@@ -7,7 +7,9 @@
 #include <cstdio>
 #include <cstdlib>
 #include <cstring>
+#include <filesystem>
 #include <fstream>
+#include <iterator>
 #include <memory>
 #include <stdexcept>
 #include <string>
@@ -19,6 +21,8 @@
 struct IOSRFullErrorDataStc { int m_iRetCode; char m_csMessage[512]; };
 struct EdiINetVertexStc { int iSize; double m_dfX; double m_dfY; };
 struct EdiValueStc { char m_csValue[128]; };
+struct EdiNetAttributeStc { int m_iSize; char m_csName[64]; char m_csValue[64]; };
+struct EdiINetDocStc { int m_iSize; char m_csIdentifier[48]; char m_csFileName[260]; };
 struct EdiTransformedPointDataStc { int m_iSize; double m_dfX; double m_dfY; char m_csName[32]; char m_csDescription[128]; };
 struct EdiFullTransformedPointDataStc
 {
@@ -239,6 +243,45 @@ static bool SectionOverlaps(const Mapa& Map, int iScale, long iI, long iJ, const
     return bOverlaps;
 }
 
+static void CheckPolygon(int iPoints)
+{
+    if (iPoints < 3)
+        throw std::runtime_error("Wielobok musi mieć co najmniej 3 punkty");
+}
+
+// ---------------------------------------------------------------- objects (Obiekty.txt) and their files (Dokumenty/)
+struct Obiekt
+{
+    std::string m_csIdentifier, m_csCode;
+    double m_dfX, m_dfY;
+    std::string m_csSystematics;
+    IniSection m_Attributes;
+};
+
+static std::vector<Obiekt> ReadObjects(const Mapa& Map)
+{
+    std::vector<Obiekt> aObjects;
+    for (const std::string& csLine : ReadLines(Map.m_csFolder + "/Obiekty.txt"))
+    {
+        std::vector<std::string> aFields = Split(csLine, ';');
+        if (aFields.size() < 5)
+            throw std::runtime_error("Niepoprawny wiersz Obiekty.txt: " + csLine);
+        Obiekt Object = {aFields[0], aFields[1], atof(aFields[2].c_str()), atof(aFields[3].c_str()), aFields[4], IniSection()};
+        for (size_t i = 5; i < aFields.size(); i++)
+            Object.m_Attributes.push_back({aFields[i].substr(0, aFields[i].find('=')), aFields[i].substr(aFields[i].find('=') + 1)});
+        aObjects.push_back(Object);
+    }
+    return aObjects;
+}
+
+static Obiekt FindObject(const Mapa& Map, const std::string& csIdentifier)
+{
+    for (const Obiekt& Object : ReadObjects(Map))
+        if (Object.m_csIdentifier == csIdentifier)
+            return Object;
+    throw std::runtime_error("Nieznany obiekt: " + csIdentifier);
+}
+
 // ---------------------------------------------------------------- coordinate systems (PROJ)
 // Points keep the Polish order X (northing), Y (easting): the axis order of the map's CRSs.
 typedef std::unique_ptr<PJ, PJ* (*)(PJ*)> ProjObject;
@@ -338,8 +381,7 @@ int GIWebGetMapEmblemArrFromArea(int iIdx, const char* pDB, EdiINetVertexStc* pP
     *pEmblems = nullptr;
     return CoreEntry(pErr, [&] {
         Mapa Map(pDB);
-        if (iPoints < 3)
-            throw std::runtime_error("Wielobok musi mieć co najmniej 3 punkty");
+        CheckPolygon(iPoints);
         Bounds Box(pPoints, iPoints);
         std::string csEmblems;
         for (long iI = Map.SectionI(Box.m_dfMinX, iScale); iI <= Map.SectionI(Box.m_dfMaxX, iScale); iI++)
@@ -438,6 +480,82 @@ int WebEDIGetXYTransformedToAllCoordSystems(int iIdx, const char* pDB, EdiINetVe
         pTarget->m_dfB = dfB;
         pTarget->m_dfL = dfL;
         CopyText(pTarget->m_csSpheroidName, sizeof(pTarget->m_csSpheroidName), Ellipsoid ? proj_get_name(Ellipsoid.get()) : "");
+    });
+}
+
+int GIWebGetSystematicsLevel(int iIdx, const char* pDB, EdiINetVertexStc* pPoints, int iPoints, int iLevel,
+                             EdiNetAttributeStc** pSystematics, int* pCount, IOSRFullErrorDataStc* pErr)
+{
+    *pSystematics = nullptr;
+    *pCount = 0;
+    return CoreEntry(pErr, [&] {
+        Mapa Map(pDB);
+        if (iLevel < 1)
+            throw std::runtime_error("Niepoprawny poziom systematyki: " + std::to_string(iLevel));
+        CheckPolygon(iPoints);
+        std::vector<std::pair<std::string, int>> aLevel;
+        for (const Obiekt& Object : ReadObjects(Map))
+        {
+            std::vector<std::string> aPath = Split(Object.m_csSystematics, '/');
+            if (!PointInPolygon(Object.m_dfX, Object.m_dfY, pPoints, iPoints) || (int)aPath.size() < iLevel)
+                continue;
+            auto Found = std::find_if(aLevel.begin(), aLevel.end(), [&](const std::pair<std::string, int>& Item) { return Item.first == aPath[iLevel - 1]; });
+            if (Found == aLevel.end())
+                aLevel.push_back({aPath[iLevel - 1], 1});
+            else
+                Found->second++;
+        }
+        std::vector<EdiNetAttributeStc> aAttributes(aLevel.size());
+        for (size_t i = 0; i < aLevel.size(); i++)
+        {
+            aAttributes[i].m_iSize = sizeof(EdiNetAttributeStc);
+            CopyText(aAttributes[i].m_csName, sizeof(aAttributes[i].m_csName), aLevel[i].first);
+            CopyText(aAttributes[i].m_csValue, sizeof(aAttributes[i].m_csValue), std::to_string(aLevel[i].second));
+        }
+        *pSystematics = NewArray(aAttributes);
+        *pCount = (int)aAttributes.size();
+    });
+}
+
+int GIWebGetFileList4Object(int iIdx, const char* pDB, const char* pIdentifier, EdiINetDocStc** pFileList, int* pCount, IOSRFullErrorDataStc* pErr)
+{
+    *pFileList = nullptr;
+    *pCount = 0;
+    return CoreEntry(pErr, [&] {
+        Mapa Map(pDB);
+        Obiekt Object = FindObject(Map, pIdentifier ? pIdentifier : "");
+        std::filesystem::path Folder = std::filesystem::path(Map.m_csFolder) / "Dokumenty" / Object.m_csIdentifier;
+        std::vector<std::string> aNames;
+        if (std::filesystem::is_directory(Folder))
+            for (const auto& Entry : std::filesystem::directory_iterator(Folder))
+                if (Entry.is_regular_file())
+                    aNames.push_back(Entry.path().filename().string());
+        std::sort(aNames.begin(), aNames.end());
+        std::vector<EdiINetDocStc> aDocs(aNames.size());
+        for (size_t i = 0; i < aNames.size(); i++)
+        {
+            aDocs[i].m_iSize = sizeof(EdiINetDocStc);
+            CopyText(aDocs[i].m_csIdentifier, sizeof(aDocs[i].m_csIdentifier), Object.m_csIdentifier);
+            CopyText(aDocs[i].m_csFileName, sizeof(aDocs[i].m_csFileName), aNames[i]);
+        }
+        *pFileList = NewArray(aDocs);
+        *pCount = (int)aDocs.size();
+    });
+}
+
+int GIWebGetFile(int iIdx, const char* pDB, EdiINetDocStc* pDoc, unsigned char** pBuffer, int* pLength, IOSRFullErrorDataStc* pErr)
+{
+    *pBuffer = nullptr;
+    *pLength = 0;
+    return CoreEntry(pErr, [&] {
+        Mapa Map(pDB);
+        std::string csPath = Map.m_csFolder + "/Dokumenty/" + pDoc->m_csIdentifier + "/" + pDoc->m_csFileName;
+        std::ifstream inFile(csPath, std::ios::binary);
+        if (!inFile || std::filesystem::is_directory(csPath))
+            throw std::runtime_error("Brak pliku: " + csPath);
+        std::vector<unsigned char> aBytes((std::istreambuf_iterator<char>(inFile)), std::istreambuf_iterator<char>());
+        *pBuffer = NewArray(aBytes);
+        *pLength = (int)aBytes.size();
     });
 }
 
