@@ -2,6 +2,7 @@
 // Its entry points follow the DllImport signatures in src/TorvoRo/ws_CoordSystem.cs: ANSI strings, results
 // allocated with malloc (the C# side frees them), structs packed to 1 byte, each returned struct with its size set.
 // The connection handle pDB is the map database folder (see stubs/CoordSystemCore/Mapa).
+// iMode of the free-report entry points and iFlag, iFormat of WebEDIGetPredefinedReport have no meaning here.
 #include <algorithm>
 #include <cmath>
 #include <cstdio>
@@ -11,9 +12,11 @@
 #include <fstream>
 #include <iterator>
 #include <memory>
+#include <sstream>
 #include <stdexcept>
 #include <string>
 #include <utility>
+#include <unistd.h>
 #include <vector>
 #include <proj.h>
 
@@ -23,6 +26,15 @@ struct EdiINetVertexStc { int iSize; double m_dfX; double m_dfY; };
 struct EdiValueStc { char m_csValue[128]; };
 struct EdiNetAttributeStc { int m_iSize; char m_csName[64]; char m_csValue[64]; };
 struct EdiINetDocStc { int m_iSize; char m_csIdentifier[48]; char m_csFileName[260]; };
+struct EdiObjectCodeIdrStc { char m_csCode[16]; char m_csIdentifier[48]; };
+struct EdiFreeReportAttrStc
+{
+    int m_iSize; char m_csName[64]; int m_iType;
+    unsigned char m_byIsDictionary, m_byIsFloat, m_byMultiValue;
+    int m_iUnitType; char m_csLabel[64];
+    unsigned char m_byDictionaryLegend, m_byIsSum;
+    char m_csUnit[16]; int m_iDecimals;
+};
 struct EdiTransformedPointDataStc { int m_iSize; double m_dfX; double m_dfY; char m_csName[32]; char m_csDescription[128]; };
 struct EdiFullTransformedPointDataStc
 {
@@ -68,6 +80,14 @@ static std::string Trim(const std::string& csText)
     size_t iBegin = csText.find_first_not_of(" \t\r\n");
     size_t iEnd = csText.find_last_not_of(" \t\r\n");
     return iBegin == std::string::npos ? "" : csText.substr(iBegin, iEnd - iBegin + 1);
+}
+
+// a number written with a dot, whatever the process's C locale
+static double Number(const std::string& csText)
+{
+    double dfValue = 0;
+    std::istringstream(csText) >> dfValue;
+    return dfValue;
 }
 
 static std::vector<std::string> Split(const std::string& csText, char cSep)
@@ -137,8 +157,8 @@ struct Mapa
 
     explicit Mapa(const char* pDB) : m_csFolder(pDB ? pDB : ""), m_Ini(ReadIni(m_csFolder + "/Mapa.ini"))
     {
-        m_dfSectionX = atof(Get("SekcjaX").c_str());
-        m_dfSectionY = atof(Get("SekcjaY").c_str());
+        m_dfSectionX = Number(Get("SekcjaX"));
+        m_dfSectionY = Number(Get("SekcjaY"));
     }
 
     std::string Get(const std::string& csKey) const
@@ -266,7 +286,7 @@ static std::vector<Obiekt> ReadObjects(const Mapa& Map)
         std::vector<std::string> aFields = Split(csLine, ';');
         if (aFields.size() < 5)
             throw std::runtime_error("Niepoprawny wiersz Obiekty.txt: " + csLine);
-        Obiekt Object = {aFields[0], aFields[1], atof(aFields[2].c_str()), atof(aFields[3].c_str()), aFields[4], IniSection()};
+        Obiekt Object = {aFields[0], aFields[1], Number(aFields[2]), Number(aFields[3]), aFields[4], IniSection()};
         for (size_t i = 5; i < aFields.size(); i++)
             Object.m_Attributes.push_back({aFields[i].substr(0, aFields[i].find('=')), aFields[i].substr(aFields[i].find('=') + 1)});
         aObjects.push_back(Object);
@@ -280,6 +300,63 @@ static Obiekt FindObject(const Mapa& Map, const std::string& csIdentifier)
         if (Object.m_csIdentifier == csIdentifier)
             return Object;
     throw std::runtime_error("Nieznany obiekt: " + csIdentifier);
+}
+
+static const std::string* ObjectValue(const Obiekt& Object, const std::string& csName)
+{
+    for (const auto& Attribute : Object.m_Attributes)
+        if (Attribute.first == csName)
+            return &Attribute.second;
+    return nullptr;
+}
+
+// ---------------------------------------------------------------- attributes (Atrybuty.txt) and reports (GiReports.ini)
+static std::vector<std::pair<std::string, EdiFreeReportAttrStc>> ReadAttributes(const Mapa& Map)
+{
+    std::vector<std::pair<std::string, EdiFreeReportAttrStc>> aAttributes;
+    for (const std::string& csLine : ReadLines(Map.m_csFolder + "/Atrybuty.txt"))
+    {
+        std::vector<std::string> aFields = Split(csLine, ';');
+        if (aFields.size() != 7)
+            throw std::runtime_error("Niepoprawny wiersz Atrybuty.txt: " + csLine);
+        EdiFreeReportAttrStc Attr = {};
+        Attr.m_iSize = sizeof(EdiFreeReportAttrStc);
+        CopyText(Attr.m_csName, sizeof(Attr.m_csName), aFields[1]);
+        CopyText(Attr.m_csLabel, sizeof(Attr.m_csLabel), aFields[2]);
+        Attr.m_iType = atoi(aFields[3].c_str());
+        CopyText(Attr.m_csUnit, sizeof(Attr.m_csUnit), aFields[4]);
+        Attr.m_iDecimals = atoi(aFields[5].c_str());
+        Attr.m_byIsDictionary = aFields[6].find('D') != std::string::npos;
+        Attr.m_byIsFloat = aFields[6].find('F') != std::string::npos;
+        Attr.m_byMultiValue = aFields[6].find('M') != std::string::npos;
+        Attr.m_byDictionaryLegend = aFields[6].find('L') != std::string::npos;
+        Attr.m_byIsSum = aFields[6].find('S') != std::string::npos;
+        aAttributes.push_back({aFields[0], Attr});
+    }
+    return aAttributes;
+}
+
+static std::string FormatNumber(double dfValue, int iDecimals)
+{
+    std::ostringstream outText;
+    outText.setf(std::ios::fixed);
+    outText.precision(iDecimals);
+    outText << dfValue;
+    return outText.str();
+}
+
+// the object's value of the attribute, a float one to its decimals
+static std::string FormatValue(const Obiekt& Object, const EdiFreeReportAttrStc& Attr)
+{
+    const std::string* pValue = ObjectValue(Object, Attr.m_csName);
+    if (!pValue)
+        return "";
+    return Attr.m_byIsFloat ? FormatNumber(Number(*pValue), Attr.m_iDecimals) : *pValue;
+}
+
+static std::string Label(const EdiFreeReportAttrStc& Attr)
+{
+    return std::string(Attr.m_csLabel) + (Attr.m_csUnit[0] ? std::string(" [") + Attr.m_csUnit + "]" : "");
 }
 
 // ---------------------------------------------------------------- coordinate systems (PROJ)
@@ -556,6 +633,132 @@ int GIWebGetFile(int iIdx, const char* pDB, EdiINetDocStc* pDoc, unsigned char**
         std::vector<unsigned char> aBytes((std::istreambuf_iterator<char>(inFile)), std::istreambuf_iterator<char>());
         *pBuffer = NewArray(aBytes);
         *pLength = (int)aBytes.size();
+    });
+}
+
+int GIWebDescribeFreeReportAttrs(int iIdx, const char* pDB, const char* pCodes, int iMode, EdiFreeReportAttrStc** pAttrs, int* pCount, IOSRFullErrorDataStc* pErr)
+{
+    *pAttrs = nullptr;
+    *pCount = 0;
+    return CoreEntry(pErr, [&] {
+        Mapa Map(pDB);
+        std::vector<std::pair<std::string, EdiFreeReportAttrStc>> aDefinitions = ReadAttributes(Map);
+        std::vector<std::string> aCodes = Split(pCodes ? pCodes : "", ',');
+        for (const std::string& csCode : aCodes)
+            if (std::none_of(aDefinitions.begin(), aDefinitions.end(), [&](const auto& Def) { return Def.first == csCode; }))
+                throw std::runtime_error("Nieznany kod obiektu: " + csCode);
+        std::vector<EdiFreeReportAttrStc> aAttrs;
+        for (const auto& Def : aDefinitions)
+            if (std::count(aCodes.begin(), aCodes.end(), Def.first)
+                && std::none_of(aAttrs.begin(), aAttrs.end(), [&](const EdiFreeReportAttrStc& Attr) { return !strcmp(Attr.m_csName, Def.second.m_csName); }))
+                aAttrs.push_back(Def.second);
+        *pAttrs = NewArray(aAttrs);
+        *pCount = (int)aAttrs.size();
+    });
+}
+
+int GIWebEDIFreeReport(int iIdx, const char* pDB, EdiObjectCodeIdrStc* pIdr, int iIdrLen, EdiFreeReportAttrStc* pAttrs, int iAttrs,
+                       int iObjSepLine, int iMode, char** pHTML, IOSRFullErrorDataStc* pErr)
+{
+    *pHTML = nullptr;
+    return CoreEntry(pErr, [&] {
+        Mapa Map(pDB);
+        if (iAttrs < 1)
+            throw std::runtime_error("Brak atrybutów raportu");
+        std::vector<double> adfSums(iAttrs, 0.0);
+        std::string csHTML = "<table border=\"1\">\n<tr><th></th>";
+        for (int a = 0; a < iAttrs; a++)
+            csHTML += "<th>" + Label(pAttrs[a]) + "</th>";
+        csHTML += "</tr>\n";
+        for (int i = 0; i < iIdrLen; i++)
+        {
+            Obiekt Object = FindObject(Map, pIdr[i].m_csIdentifier);
+            if (i > 0 && iObjSepLine)
+                csHTML += "<tr><td colspan=\"" + std::to_string(iAttrs + 1) + "\"><hr></td></tr>\n";
+            csHTML += "<tr><td>" + Object.m_csIdentifier + "</td>";
+            for (int a = 0; a < iAttrs; a++)
+            {
+                csHTML += "<td>" + FormatValue(Object, pAttrs[a]) + "</td>";
+                const std::string* pValue = ObjectValue(Object, pAttrs[a].m_csName);
+                adfSums[a] += pValue ? Number(*pValue) : 0.0;
+            }
+            csHTML += "</tr>\n";
+        }
+        if (std::any_of(pAttrs, pAttrs + iAttrs, [](const EdiFreeReportAttrStc& Attr) { return Attr.m_byIsSum; }))
+        {
+            csHTML += "<tr><td>Suma</td>";
+            for (int a = 0; a < iAttrs; a++)
+                csHTML += "<td>" + (pAttrs[a].m_byIsSum ? FormatNumber(adfSums[a], pAttrs[a].m_iDecimals) : "") + "</td>";
+            csHTML += "</tr>\n";
+        }
+        *pHTML = NewText(csHTML + "</table>\n");
+    });
+}
+
+int WebEDIGetPredefinedReportsList(int iIdx, const char* pDB, EdiValueStc* pCodes, int iCodes, int iFlag, EdiValueStc** pNames, int* pCount, IOSRFullErrorDataStc* pErr)
+{
+    *pNames = nullptr;
+    *pCount = 0;
+    return CoreEntry(pErr, [&] {
+        Mapa Map(pDB);
+        if (iFlag != 1 && iFlag != 2)
+            throw std::runtime_error("Niepoprawna flaga listy raportów: " + std::to_string(iFlag));
+        std::vector<std::string> aNames;
+        for (const auto& Report : ReadIni(Map.m_csFolder + "/GiReports.ini"))
+        {
+            const std::string* pKody = FindKey(&Report.second, "Kody");
+            std::vector<std::string> aReportCodes = Split(pKody ? *pKody : "", ',');
+            auto IsReportCode = [&](const EdiValueStc& Code) { return std::count(aReportCodes.begin(), aReportCodes.end(), Code.m_csValue) > 0; };
+            // 1: EDI_REPORTS_FULL, for any of the codes; 2: EDI_REPORTS_COMMON, for all of them
+            if (iFlag == 1 ? std::any_of(pCodes, pCodes + iCodes, IsReportCode) : std::all_of(pCodes, pCodes + iCodes, IsReportCode))
+                aNames.push_back(Report.first);
+        }
+        *pNames = NewValues(aNames);
+        *pCount = (int)aNames.size();
+    });
+}
+
+int WebEDIGetPredefinedReport(int iIdx, const char* pDB, EdiValueStc* pIdentifiers, int iIdentifiers, int iFlag, int iFormat, const char* pCfgName,
+                              char** pFileName, char** pFilePath, IOSRFullErrorDataStc* pErr)
+{
+    *pFileName = nullptr;
+    *pFilePath = nullptr;
+    return CoreEntry(pErr, [&] {
+        Mapa Map(pDB);
+        std::string csReport = pCfgName ? pCfgName : "";
+        IniFile Reports = ReadIni(Map.m_csFolder + "/GiReports.ini");
+        const std::string* pAtrybuty = FindKey(FindSection(Reports, csReport), "Atrybuty");
+        if (!pAtrybuty)
+            throw std::runtime_error("Nieznany raport: " + csReport);
+        std::vector<std::pair<std::string, EdiFreeReportAttrStc>> aDefinitions = ReadAttributes(Map);
+        std::string csHTML = "<html><head><meta charset=\"utf-8\"><title>" + csReport + "</title></head><body>\n<h1>" + csReport + "</h1>\n";
+        for (int i = 0; i < iIdentifiers; i++)
+        {
+            Obiekt Object = FindObject(Map, pIdentifiers[i].m_csValue);
+            csHTML += "<h2>" + Object.m_csIdentifier + "</h2>\n<table>\n";
+            for (const std::string& csName : Split(*pAtrybuty, ','))
+            {
+                EdiFreeReportAttrStc Attr = {};
+                CopyText(Attr.m_csName, sizeof(Attr.m_csName), csName);
+                CopyText(Attr.m_csLabel, sizeof(Attr.m_csLabel), csName);
+                for (const auto& Def : aDefinitions)
+                    if (Def.first == Object.m_csCode && csName == Def.second.m_csName)
+                        Attr = Def.second;
+                csHTML += "<tr><th>" + Label(Attr) + "</th><td>" + FormatValue(Object, Attr) + "</td></tr>\n";
+            }
+            csHTML += "</table>\n";
+        }
+        std::string csPath = (std::filesystem::temp_directory_path() / "GiReportXXXXXX.html").string();
+        int hFile = mkstemps(&csPath[0], 5);
+        if (hFile < 0)
+            throw std::runtime_error("Nie można utworzyć pliku raportu " + csPath);
+        csHTML += "</body></html>\n";
+        bool bWritten = write(hFile, csHTML.data(), csHTML.size()) == (ssize_t)csHTML.size();
+        close(hFile);
+        if (!bWritten)
+            throw std::runtime_error("Nie można zapisać pliku raportu " + csPath);
+        *pFileName = NewText(csReport + ".html");
+        *pFilePath = NewText(csPath);
     });
 }
 
