@@ -302,14 +302,6 @@ static Obiekt FindObject(const Mapa& Map, const std::string& csIdentifier)
     throw std::runtime_error("Nieznany obiekt: " + csIdentifier);
 }
 
-static const std::string* ObjectValue(const Obiekt& Object, const std::string& csName)
-{
-    for (const auto& Attribute : Object.m_Attributes)
-        if (Attribute.first == csName)
-            return &Attribute.second;
-    return nullptr;
-}
-
 // ---------------------------------------------------------------- attributes (Atrybuty.txt) and reports (GiReports.ini)
 static std::vector<std::pair<std::string, EdiFreeReportAttrStc>> ReadAttributes(const Mapa& Map)
 {
@@ -348,7 +340,7 @@ static std::string FormatNumber(double dfValue, int iDecimals)
 // the object's value of the attribute, a float one to its decimals
 static std::string FormatValue(const Obiekt& Object, const EdiFreeReportAttrStc& Attr)
 {
-    const std::string* pValue = ObjectValue(Object, Attr.m_csName);
+    const std::string* pValue = FindKey(&Object.m_Attributes, Attr.m_csName);
     if (!pValue)
         return "";
     return Attr.m_byIsFloat ? FormatNumber(Number(*pValue), Attr.m_iDecimals) : *pValue;
@@ -679,7 +671,7 @@ int GIWebEDIFreeReport(int iIdx, const char* pDB, EdiObjectCodeIdrStc* pIdr, int
             for (int a = 0; a < iAttrs; a++)
             {
                 csHTML += "<td>" + FormatValue(Object, pAttrs[a]) + "</td>";
-                const std::string* pValue = ObjectValue(Object, pAttrs[a].m_csName);
+                const std::string* pValue = FindKey(&Object.m_Attributes, pAttrs[a].m_csName);
                 adfSums[a] += pValue ? Number(*pValue) : 0.0;
             }
             csHTML += "</tr>\n";
