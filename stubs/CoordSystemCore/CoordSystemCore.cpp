@@ -154,11 +154,14 @@ struct Mapa
     std::string m_csFolder;
     IniFile m_Ini;
     double m_dfSectionX, m_dfSectionY;
+    std::vector<int> m_aiScales;
 
     explicit Mapa(const char* pDB) : m_csFolder(pDB ? pDB : ""), m_Ini(ReadIni(m_csFolder + "/Mapa.ini"))
     {
         m_dfSectionX = Number(Get("SekcjaX"));
         m_dfSectionY = Number(Get("SekcjaY"));
+        for (const std::string& csScale : Split(Get("Skale"), ','))
+            m_aiScales.push_back(atoi(csScale.c_str()));
     }
 
     std::string Get(const std::string& csKey) const
@@ -171,10 +174,8 @@ struct Mapa
 
     void CheckScale(int iScale) const
     {
-        for (const std::string& csScale : Split(Get("Skale"), ','))
-            if (atoi(csScale.c_str()) == iScale)
-                return;
-        throw std::runtime_error("Skala 1:" + std::to_string(iScale) + " nie występuje w mapie");
+        if (std::count(m_aiScales.begin(), m_aiScales.end(), iScale) == 0)
+            throw std::runtime_error("Skala 1:" + std::to_string(iScale) + " nie występuje w mapie");
     }
 
     // section size in metres along X and Y at the scale 1:iScale
@@ -188,11 +189,6 @@ struct Mapa
 static std::string Emblem(int iScale, long iI, long iJ)
 {
     return std::to_string(iScale) + "." + std::to_string(iI) + "." + std::to_string(iJ);
-}
-
-static std::string PointEmblem(const Mapa& Map, double dfX, double dfY, int iScale)
-{
-    return Emblem(iScale, Map.SectionI(dfX, iScale), Map.SectionJ(dfY, iScale));
 }
 
 // the 4 corners of a section, counter-clockwise from its lowest X and Y
@@ -294,9 +290,9 @@ static std::vector<Obiekt> ReadObjects(const Mapa& Map)
     return aObjects;
 }
 
-static Obiekt FindObject(const Mapa& Map, const std::string& csIdentifier)
+static Obiekt FindObject(const std::vector<Obiekt>& aObjects, const std::string& csIdentifier)
 {
-    for (const Obiekt& Object : ReadObjects(Map))
+    for (const Obiekt& Object : aObjects)
         if (Object.m_csIdentifier == csIdentifier)
             return Object;
     throw std::runtime_error("Nieznany obiekt: " + csIdentifier);
@@ -425,7 +421,7 @@ int GIWebMapName(int iIdx, const char* pDB, EdiINetVertexStc* pPoint, int iScale
     *pMapName = nullptr;
     return CoreEntry(pErr, [&] {
         Mapa Map(pDB);
-        *pMapName = NewText(PointEmblem(Map, pPoint->m_dfX, pPoint->m_dfY, iScale));
+        *pMapName = NewText(Emblem(iScale, Map.SectionI(pPoint->m_dfX, iScale), Map.SectionJ(pPoint->m_dfY, iScale)));
     });
 }
 
@@ -511,10 +507,10 @@ int WebEDIGetTransformedMapEmblemAndSection(int iIdx, const char* pDB, EdiINetVe
         ProjObject Src = Proj.Crs(Map, pSrcName ? pSrcName : ""), Dst = Proj.Crs(Map, pDstName ? pDstName : "");
         double dfX = pPoint->m_dfX, dfY = pPoint->m_dfY;
         Transform(Proj.Transformation(Src.get(), Dst.get()), dfX, dfY);
-        std::string csEmblem = PointEmblem(Map, dfX, dfY, iScale);
-        *pSection = NewArray(SectionCorners(Map, iScale, Map.SectionI(dfX, iScale), Map.SectionJ(dfY, iScale)));
+        long iI = Map.SectionI(dfX, iScale), iJ = Map.SectionJ(dfY, iScale);
+        *pSection = NewArray(SectionCorners(Map, iScale, iI, iJ));
         *pCount = 4;
-        *pEmblem = NewText(csEmblem);
+        *pEmblem = NewText(Emblem(iScale, iI, iJ));
     });
 }
 
@@ -592,7 +588,7 @@ int GIWebGetFileList4Object(int iIdx, const char* pDB, const char* pIdentifier, 
     *pCount = 0;
     return CoreEntry(pErr, [&] {
         Mapa Map(pDB);
-        Obiekt Object = FindObject(Map, pIdentifier ? pIdentifier : "");
+        Obiekt Object = FindObject(ReadObjects(Map), pIdentifier ? pIdentifier : "");
         std::filesystem::path Folder = std::filesystem::path(Map.m_csFolder) / "Dokumenty" / Object.m_csIdentifier;
         std::vector<std::string> aNames;
         if (std::filesystem::is_directory(Folder))
@@ -657,6 +653,7 @@ int GIWebEDIFreeReport(int iIdx, const char* pDB, EdiObjectCodeIdrStc* pIdr, int
         Mapa Map(pDB);
         if (iAttrs < 1)
             throw std::runtime_error("Brak atrybutów raportu");
+        std::vector<Obiekt> aObjects = ReadObjects(Map);
         std::vector<double> adfSums(iAttrs, 0.0);
         std::string csHTML = "<table border=\"1\">\n<tr><th></th>";
         for (int a = 0; a < iAttrs; a++)
@@ -664,7 +661,7 @@ int GIWebEDIFreeReport(int iIdx, const char* pDB, EdiObjectCodeIdrStc* pIdr, int
         csHTML += "</tr>\n";
         for (int i = 0; i < iIdrLen; i++)
         {
-            Obiekt Object = FindObject(Map, pIdr[i].m_csIdentifier);
+            Obiekt Object = FindObject(aObjects, pIdr[i].m_csIdentifier);
             if (i > 0 && iObjSepLine)
                 csHTML += "<tr><td colspan=\"" + std::to_string(iAttrs + 1) + "\"><hr></td></tr>\n";
             csHTML += "<tr><td>" + Object.m_csIdentifier + "</td>";
@@ -723,10 +720,11 @@ int WebEDIGetPredefinedReport(int iIdx, const char* pDB, EdiValueStc* pIdentifie
         if (!pAtrybuty)
             throw std::runtime_error("Nieznany raport: " + csReport);
         std::vector<std::pair<std::string, EdiFreeReportAttrStc>> aDefinitions = ReadAttributes(Map);
+        std::vector<Obiekt> aObjects = ReadObjects(Map);
         std::string csHTML = "<html><head><meta charset=\"utf-8\"><title>" + csReport + "</title></head><body>\n<h1>" + csReport + "</h1>\n";
         for (int i = 0; i < iIdentifiers; i++)
         {
-            Obiekt Object = FindObject(Map, pIdentifiers[i].m_csValue);
+            Obiekt Object = FindObject(aObjects, pIdentifiers[i].m_csValue);
             csHTML += "<h2>" + Object.m_csIdentifier + "</h2>\n<table>\n";
             for (const std::string& csName : Split(*pAtrybuty, ','))
             {
