@@ -28,4 +28,4 @@ run: build
 	nginx -p $(RUNDIR) -c $(RUNDIR)/nginx.conf
 
 clean:
-	rm -rf src/bin src/obj stubs/IOSRCommon/bin stubs/IOSRCommon/obj tests/TorvoRo.Tests/bin tests/TorvoRo.Tests/obj testbin
+	rm -rf src/bin src/obj stubs/IOSRCommon/bin stubs/IOSRCommon/obj tests/TorvoRo.Tests/obj testbin
