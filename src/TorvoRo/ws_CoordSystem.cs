@@ -225,7 +225,7 @@ namespace TorvoRo
 				oEx.iRetCode = 1;
 				oEx.csMessage = texc.Message;
 				oEx.csStack = texc.StackTrace;
-				throw texc;
+				throw;
 			}
 			catch (Exception oExcpt)
 			{
@@ -237,7 +237,7 @@ namespace TorvoRo
 
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
-				throw oExcpt;
+				throw;
 			}
 			finally
 			{
@@ -294,7 +294,7 @@ namespace TorvoRo
 				oEx.iRetCode = 1;
 				oEx.csMessage = texc.Message;
 				oEx.csStack = texc.StackTrace;
-				throw texc;
+				throw;
 			}
 			catch (Exception oExcpt)
 			{
@@ -306,7 +306,7 @@ namespace TorvoRo
 
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
-				throw oExcpt;
+				throw;
 			}
 			finally
 			{
@@ -333,7 +333,7 @@ namespace TorvoRo
 
 			try
 			{
-				IntPtr pPoint = Marshal.AllocCoTaskMem(32);
+				IntPtr pPoint = IntPtr.Zero;
 
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.AllDebugInfo, "Przed GetConnect", iFlowKey);
 				GlobalElements.g_MainConfig.MapDrive();
@@ -348,6 +348,7 @@ namespace TorvoRo
 
 				if (iRetCode != 0)
 				{
+					Marshal.FreeCoTaskMem(pPoint);
 					return new IOSRFullErrorData(iError);
 				}
 
@@ -380,7 +381,7 @@ namespace TorvoRo
 				oEx.iRetCode = 1;
 				oEx.csMessage = texc.Message;
 				oEx.csStack = texc.StackTrace;
-				throw texc;
+				throw;
 			}
 			catch (Exception oExcpt)
 			{
@@ -392,7 +393,7 @@ namespace TorvoRo
 
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
-				throw oExcpt;
+				throw;
 			}
 			finally
 			{
@@ -473,7 +474,7 @@ namespace TorvoRo
 				oEx.iRetCode = 1;
 				oEx.csMessage = texc.Message;
 				oEx.csStack = texc.StackTrace;
-				throw texc;
+				throw;
 			}
 			catch (Exception oExcpt)
 			{
@@ -485,7 +486,7 @@ namespace TorvoRo
 
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
-				throw oExcpt;
+				throw;
 			}
 			finally
 			{
@@ -557,7 +558,7 @@ namespace TorvoRo
 				oEx.iRetCode = 1;
 				oEx.csMessage = texc.Message;
 				oEx.csStack = texc.StackTrace;
-				throw texc;
+				throw;
 			}
 			catch (Exception oExcpt)
 			{
@@ -569,7 +570,7 @@ namespace TorvoRo
 
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
-				throw oExcpt;
+				throw;
 			}
 			finally
 			{
@@ -653,7 +654,7 @@ namespace TorvoRo
 				oEx.iRetCode = 1;
 				oEx.csMessage = texc.Message;
 				oEx.csStack = texc.StackTrace;
-				throw texc;
+				throw;
 			}
 			catch (Exception oExcpt)
 			{
@@ -665,7 +666,7 @@ namespace TorvoRo
 
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
-				throw oExcpt;
+				throw;
 			}
 			finally
 			{
@@ -737,7 +738,7 @@ namespace TorvoRo
 				oEx.iRetCode = 1;
 				oEx.csMessage = texc.Message;
 				oEx.csStack = texc.StackTrace;
-				throw texc;
+				throw;
 			}
 			catch (Exception oExcpt)
 			{
@@ -749,7 +750,7 @@ namespace TorvoRo
 				
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
-				throw oExcpt;
+				throw;
 			}
 			finally
 			{
@@ -821,7 +822,7 @@ namespace TorvoRo
 				oEx.iRetCode = 1;
 				oEx.csMessage = texc.Message;
 				oEx.csStack = texc.StackTrace;
-				throw texc;
+				throw;
 			}
 			catch (Exception oExcpt)
 			{
@@ -833,7 +834,7 @@ namespace TorvoRo
 				
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
-				throw oExcpt;
+				throw;
 			}
 			finally
 			{
@@ -905,7 +906,7 @@ namespace TorvoRo
 				oEx.iRetCode = 1;
 				oEx.csMessage = texc.Message;
 				oEx.csStack = texc.StackTrace;
-				throw texc;
+				throw;
 			}
 			catch (Exception oExcpt)
 			{
@@ -917,7 +918,7 @@ namespace TorvoRo
 				
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
-				throw oExcpt;
+				throw;
 			}
 			finally
 			{
@@ -1027,7 +1028,7 @@ namespace TorvoRo
 				oEx.iRetCode = 1;
 				oEx.csMessage = texc.Message;
 				oEx.csStack = texc.StackTrace;
-				throw texc;
+				throw;
 			}
 			catch (Exception oExcpt)
 			{
@@ -1039,7 +1040,7 @@ namespace TorvoRo
 				
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
-				throw oExcpt;
+				throw;
 			}
 			finally
 			{
@@ -1143,7 +1144,7 @@ namespace TorvoRo
 				oEx.iRetCode = 1;
 				oEx.csMessage = texc.Message;
 				oEx.csStack = texc.StackTrace;
-				throw texc;
+				throw;
 			}
 			catch (Exception oExcpt)
 			{
@@ -1155,7 +1156,7 @@ namespace TorvoRo
 				
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
-				throw oExcpt;
+				throw;
 			}
 			finally
 			{
@@ -1254,7 +1255,7 @@ namespace TorvoRo
 				oEx.iRetCode = 1;
 				oEx.csMessage = texc.Message;
 				oEx.csStack = texc.StackTrace;
-				throw texc;
+				throw;
 			}
 			catch (Exception oExcpt)
 			{
@@ -1266,7 +1267,7 @@ namespace TorvoRo
 				
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
-				throw oExcpt;
+				throw;
 			}
 			finally
 			{
@@ -1340,7 +1341,7 @@ namespace TorvoRo
 				oEx.iRetCode = 1;
 				oEx.csMessage = texc.Message;
 				oEx.csStack = texc.StackTrace;
-				throw texc;
+				throw;
 			}
 			catch (Exception oExcpt)
 			{
@@ -1352,7 +1353,7 @@ namespace TorvoRo
 				
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
-				throw oExcpt;
+				throw;
 			}
 			finally
 			{
@@ -1435,7 +1436,7 @@ namespace TorvoRo
 				oEx.iRetCode = 1;
 				oEx.csMessage = texc.Message;
 				oEx.csStack = texc.StackTrace;
-				throw texc;
+				throw;
 			}
 			catch (Exception oExcpt)
 			{
@@ -1447,7 +1448,7 @@ namespace TorvoRo
 				
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
-				throw oExcpt;
+				throw;
 			}
 			finally
 			{
@@ -1514,7 +1515,7 @@ namespace TorvoRo
 				oEx.iRetCode = 1;
 				oEx.csMessage = texc.Message;
 				oEx.csStack = texc.StackTrace;
-				throw texc;
+				throw;
 			}
 			catch (Exception oExcpt)
 			{
@@ -1526,7 +1527,7 @@ namespace TorvoRo
 				
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
-				throw oExcpt;
+				throw;
 			}
 			finally
 			{

@@ -58,7 +58,6 @@ namespace IOSRCommon
             {
                 iosr_error.iRetCode = 1;
                 iosr_error.csMessage = "Katalog bazy mapy nie istnieje: " + m_csDatabasePath;
-                m_Logger.WriteLog(IOSRDebugLevel.IOSR_DEBUG_LVL_ERROR, iosr_error, -1);
             }
             return iosr_error;
         }

@@ -30,6 +30,10 @@ namespace IOSRCommon
         {
             lock (m_Lock)
             {
+                if (m_Config.m_iPoolSize < 1)
+                {
+                    throw new CWebException("Nie można otworzyć puli połączeń o rozmiarze " + m_Config.m_iPoolSize.ToString());
+                }
                 m_ahConnect = new IntPtr[m_Config.m_iPoolSize];
                 m_abBusy = new bool[m_Config.m_iPoolSize];
                 for (int i = 0; i < m_ahConnect.Length; i++)

@@ -23,15 +23,20 @@ namespace TorvoRo.Tests
         }
 
         [Theory]
-        [InlineData(null)]
-        [InlineData("<TorvoRoConfig><DatabasePath>")]
-        public void MissingOrUnreadableConfigStopsWebMethods(string csConfig)
+        [InlineData(null, "Błąd odczytu konfiguracji")]
+        [InlineData("<TorvoRoConfig><DatabasePath>", "Błąd odczytu konfiguracji")]
+        [InlineData("<TorvoRoConfig><DatabasePath>BrakMapy</DatabasePath><PoolSize>4</PoolSize><LogPath>../log</LogPath></TorvoRoConfig>",
+                    "Katalog bazy mapy nie istnieje")]
+        [InlineData("<TorvoRoConfig><DatabasePath>../stubs/CoordSystemCore/Mapa</DatabasePath><PoolSize>0</PoolSize><LogPath>../log</LogPath></TorvoRoConfig>",
+                    "puli połączeń")]
+        public void MissingUnreadableOrInvalidConfigStopsWebMethods(string csConfig, string csCause)
         {
             using (TorvoRoHost Host = new TorvoRoHost(csConfig))
             {
                 Assert.NotNull(IOSRException.m_GPF);
                 string csName;
-                Assert.Throws<SoapException>(() => Host.m_Service.GetMapName(new EdiINetVertex(), 1000, out csName));
+                SoapException Fault = Assert.Throws<SoapException>(() => Host.m_Service.GetMapName(new EdiINetVertex(), 1000, out csName));
+                Assert.Contains(csCause, Fault.Message);
             }
         }
 

@@ -33,6 +33,12 @@ namespace TorvoRo
                 GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.IOSR_DEBUG_LVL_DEBUG, "Po ReadConfig");
 
                 iosr_error = GlobalElements.g_MainConfig.Validate();
+                if (iosr_error.iRetCode != 0)
+                {
+                    wException = new CWebException(iosr_error.csMessage);
+                    IOSRException.m_GPF = wException.RaiseSoapException("Global", FaultCode.Server);
+                    GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.IOSR_DEBUG_LVL_ERROR, iosr_error, -1);
+                }
 
                 if (GlobalElements.g_MainConfig.m_DriveDef != null && GlobalElements.g_MainConfig.m_DriveDef.Length > 0)
                 {
@@ -56,11 +62,13 @@ namespace TorvoRo
                     GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.IOSR_DEBUG_LVL_DEBUG, "Przed Initialize");
                     GlobalElements.g_ConnectPool.Initialize();
                     GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.IOSR_DEBUG_LVL_DEBUG, "Po Initialize");
-                    IOSRException.m_GPF = null;
+                    if (iosr_error.iRetCode == 0)
+                        IOSRException.m_GPF = null;
                 }
-                catch (CWebException)
+                catch (CWebException p_Exc)
                 {
-                    IOSRException.m_GPF = null;
+                    GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.IOSR_DEBUG_LVL_ERROR, p_Exc);
+                    IOSRException.m_GPF = p_Exc.RaiseSoapException("Global", FaultCode.Server);
                 }
             }
         }
