@@ -65,13 +65,11 @@ namespace TorvoRo
                     if (m_Data.m_iTransformedSize > 0 && m_Data.m_pTransformedArr != System.IntPtr.Zero)
                     {
                         System.Array.Resize(ref Data, m_Data.m_iTransformedSize);
-                        System.IntPtr pPtr = m_Data.m_pTransformedArr;
-                        System.Int64 ptrAddress = pPtr.ToInt64();
+                        System.Int64 ptrAddress = m_Data.m_pTransformedArr.ToInt64();
 
                         for (int i = 0; i < m_Data.m_iTransformedSize; i++)
                         {
-                            EdiTransformedPointDataStc Data_stc = new EdiTransformedPointDataStc();
-                            Data_stc = (EdiTransformedPointDataStc)System.Runtime.InteropServices.Marshal.PtrToStructure(new System.IntPtr(ptrAddress), typeof(EdiTransformedPointDataStc));
+                            EdiTransformedPointDataStc Data_stc = (EdiTransformedPointDataStc)Marshal.PtrToStructure(new System.IntPtr(ptrAddress), typeof(EdiTransformedPointDataStc));
                             Data[i] = new EdiTransformedPointData(Data_stc);
                             ptrAddress += Marshal.SizeOf(Data_stc);
                         }
@@ -103,9 +101,8 @@ namespace TorvoRo
                         System.Int64 ptrAddress = ptr.ToInt64();
                         for (int i = 0; i < value.Length; i++)
                         {
-                            System.IntPtr pPtr = new System.IntPtr(ptrAddress);
                             TransfArr[i] = value[i].GetEdiTransformedPointDataStc();
-                            Marshal.StructureToPtr(TransfArr[i], pPtr, false);
+                            Marshal.StructureToPtr(TransfArr[i], new System.IntPtr(ptrAddress), false);
                             ptrAddress += Marshal.SizeOf(TransfArr[i]);
                         }
 

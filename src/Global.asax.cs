@@ -10,10 +10,8 @@ namespace TorvoRo
             GlobalElements.g_Logger = new CLogger("TorvoRo", "TorvoRoWeb", "Mapa");
             GlobalElements.g_MainConfig = new CMapaConfig(ref GlobalElements.g_Logger);
 
-            IOSRFullErrorData iosr_error = new IOSRFullErrorData();
-
             String csLocation = "";
-            iosr_error = GlobalElements.g_MainConfig.ReadConfig("TorvoRoConfig.xml");
+            IOSRFullErrorData iosr_error = GlobalElements.g_MainConfig.ReadConfig("TorvoRoConfig.xml");
             CWebException wException;
             if (iosr_error.iRetCode != 0)
             {

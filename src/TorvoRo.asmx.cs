@@ -414,7 +414,7 @@ namespace TorvoRo
                                               , out string csExtData
                                           )
         {
-            IOSRFullErrorData FullErrorRet = new IOSRFullErrorData();
+            IOSRFullErrorData FullErrorRet;
             CoordSystem p_C_CoordSystem = new CoordSystem();
             FullErrorRet = p_C_CoordSystem.WebCheckHeartBeat(out csTime
                                                              , out csVersion

@@ -221,19 +221,11 @@ namespace TorvoRo
 			catch (System.Threading.ThreadAbortException texc)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, "Tex: " + texc.Message, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = texc.Message;
-				oEx.csStack = texc.StackTrace;
 				throw;
 			}
 			catch (Exception oExcpt)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, oExcpt, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = oExcpt.Message;
-				oEx.csStack = oExcpt.StackTrace;
 
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
@@ -290,19 +282,11 @@ namespace TorvoRo
 			catch (System.Threading.ThreadAbortException texc)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, "Tex: " + texc.Message, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = texc.Message;
-				oEx.csStack = texc.StackTrace;
 				throw;
 			}
 			catch (Exception oExcpt)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, oExcpt, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = oExcpt.Message;
-				oEx.csStack = oExcpt.StackTrace;
 
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
@@ -359,8 +343,7 @@ namespace TorvoRo
 					Int64 iPos = pPoint.ToInt64();
 					for (Int32 i = 0; i < numOfPoints; i++)
 					{
-						EdiINetVertexStc stcPoint = new EdiINetVertexStc();
-						stcPoint = (EdiINetVertexStc)Marshal.PtrToStructure(new IntPtr(iPos), typeof(EdiINetVertexStc));
+						EdiINetVertexStc stcPoint = (EdiINetVertexStc)Marshal.PtrToStructure(new IntPtr(iPos), typeof(EdiINetVertexStc));
 						pointArr[i] = new EdiINetVertex(stcPoint);
 						iPos += stcPoint.iSize;
 						csLogMessage += pointArr[i].ToString();
@@ -377,19 +360,11 @@ namespace TorvoRo
 			catch (System.Threading.ThreadAbortException texc)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, "Tex: " + texc.Message, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = texc.Message;
-				oEx.csStack = texc.StackTrace;
 				throw;
 			}
 			catch (Exception oExcpt)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, oExcpt, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = oExcpt.Message;
-				oEx.csStack = oExcpt.StackTrace;
 
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
@@ -429,7 +404,6 @@ namespace TorvoRo
 				Array.Resize(ref pointArrStc, iPointsCount);
 				for (Int32 i = 0; i < iPointsCount; i++)
 				{
-					pointArrStc[i] = new EdiINetVertexStc();
 					pointArrStc[i] = pointArr[i].GetEdiINetVertexStc();
 					csLogMessage += pointArr[i].ToString();
 				}
@@ -470,19 +444,11 @@ namespace TorvoRo
 			catch (System.Threading.ThreadAbortException texc)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, "Tex: " + texc.Message, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = texc.Message;
-				oEx.csStack = texc.StackTrace;
 				throw;
 			}
 			catch (Exception oExcpt)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, oExcpt, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = oExcpt.Message;
-				oEx.csStack = oExcpt.StackTrace;
 
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
@@ -521,7 +487,6 @@ namespace TorvoRo
 				Array.Resize(ref pointArrStc, iPointsCount);
 				for (Int32 i = 0; i < iPointsCount; i++)
 				{
-					pointArrStc[i] = new EdiINetVertexStc();
 					pointArrStc[i] = pointArr[i].GetEdiINetVertexStc();
 					csLogMessage += pointArr[i].ToString();
 				}
@@ -554,19 +519,11 @@ namespace TorvoRo
 			catch (System.Threading.ThreadAbortException texc)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, "Tex: " + texc.Message, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = texc.Message;
-				oEx.csStack = texc.StackTrace;
 				throw;
 			}
 			catch (Exception oExcpt)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, oExcpt, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = oExcpt.Message;
-				oEx.csStack = oExcpt.StackTrace;
 
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
@@ -606,7 +563,6 @@ namespace TorvoRo
 				Array.Resize(ref pointArrStc, iPointsCount);
 				for (Int32 i = 0; i < iPointsCount; i++)
 				{
-					pointArrStc[i] = new EdiINetVertexStc();
 					pointArrStc[i] = pointArr[i].GetEdiINetVertexStc();
 					csLogMessage += pointArr[i].ToString();
 				}
@@ -636,8 +592,7 @@ namespace TorvoRo
 				csLogMessage = "Systematyka: \n";
 				for (Int32 i = 0; i < iSystCount; i++)
 				{
-					EdiNetAttributeStc iSystematicsStc = new EdiNetAttributeStc();
-					iSystematicsStc = (EdiNetAttributeStc)Marshal.PtrToStructure(new IntPtr(iPos), typeof(EdiNetAttributeStc));
+					EdiNetAttributeStc iSystematicsStc = (EdiNetAttributeStc)Marshal.PtrToStructure(new IntPtr(iPos), typeof(EdiNetAttributeStc));
 					SystematicsArr[i] = new EdiNetAttribute(iSystematicsStc);
 					iPos += iSystematicsStc.m_iSize;
 					csLogMessage += SystematicsArr[i].ToString();
@@ -650,19 +605,11 @@ namespace TorvoRo
 			catch (System.Threading.ThreadAbortException texc)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, "Tex: " + texc.Message, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = texc.Message;
-				oEx.csStack = texc.StackTrace;
 				throw;
 			}
 			catch (Exception oExcpt)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, oExcpt, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = oExcpt.Message;
-				oEx.csStack = oExcpt.StackTrace;
 
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
@@ -718,8 +665,7 @@ namespace TorvoRo
 					Int64 iPos = paFileList.ToInt64();
 					for (Int32 i = 0; i < iFileCount; i++)
 					{
-						EdiINetDocStc stcFile = new EdiINetDocStc();
-						stcFile = (EdiINetDocStc) Marshal.PtrToStructure(new IntPtr(iPos), typeof(EdiINetDocStc));
+						EdiINetDocStc stcFile = (EdiINetDocStc) Marshal.PtrToStructure(new IntPtr(iPos), typeof(EdiINetDocStc));
 						FileList[i] = new EdiINetDoc(stcFile);
 						iPos += stcFile.m_iSize;
 						csLogMessage += FileList[i].ToString();
@@ -734,19 +680,11 @@ namespace TorvoRo
 			catch (System.Threading.ThreadAbortException texc)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, "Tex: " + texc.Message, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = texc.Message;
-				oEx.csStack = texc.StackTrace;
 				throw;
 			}
 			catch (Exception oExcpt)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, oExcpt, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = oExcpt.Message;
-				oEx.csStack = oExcpt.StackTrace;
 				
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
@@ -818,19 +756,11 @@ namespace TorvoRo
 			catch (System.Threading.ThreadAbortException texc)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, "Tex: " + texc.Message, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = texc.Message;
-				oEx.csStack = texc.StackTrace;
 				throw;
 			}
 			catch (Exception oExcpt)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, oExcpt, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = oExcpt.Message;
-				oEx.csStack = oExcpt.StackTrace;
 				
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
@@ -887,8 +817,7 @@ namespace TorvoRo
 					Int64 iPos = paAttr.ToInt64();
 					for (Int32 i = 0; i < iAttrCount; i++)
 					{
-						EdiFreeReportAttrStc attrStc = new EdiFreeReportAttrStc();
-						attrStc = (EdiFreeReportAttrStc) Marshal.PtrToStructure(new IntPtr(iPos), typeof(EdiFreeReportAttrStc));
+						EdiFreeReportAttrStc attrStc = (EdiFreeReportAttrStc) Marshal.PtrToStructure(new IntPtr(iPos), typeof(EdiFreeReportAttrStc));
 						AttrArr[i] = new EdiFreeReportAttr(attrStc);
 						iPos += attrStc.m_iSize;
 						csLogMessage += AttrArr[i].ToString();
@@ -902,19 +831,11 @@ namespace TorvoRo
 			catch (System.Threading.ThreadAbortException texc)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, "Tex: " + texc.Message, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = texc.Message;
-				oEx.csStack = texc.StackTrace;
 				throw;
 			}
 			catch (Exception oExcpt)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, oExcpt, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = oExcpt.Message;
-				oEx.csStack = oExcpt.StackTrace;
 				
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
@@ -1024,19 +945,11 @@ namespace TorvoRo
 			catch (System.Threading.ThreadAbortException texc)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, "Tex: " + texc.Message, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = texc.Message;
-				oEx.csStack = texc.StackTrace;
 				throw;
 			}
 			catch (Exception oExcpt)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, oExcpt, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = oExcpt.Message;
-				oEx.csStack = oExcpt.StackTrace;
 				
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
@@ -1125,8 +1038,7 @@ namespace TorvoRo
 					iPos = pNamesArr.ToInt64();
 					for (Int32 i = 0; i < iNamesCount; i++)
 					{
-						EdiValueStc stcIdr = new EdiValueStc();
-						stcIdr = (EdiValueStc) Marshal.PtrToStructure(new IntPtr(iPos), typeof(EdiValueStc));
+						EdiValueStc stcIdr = (EdiValueStc) Marshal.PtrToStructure(new IntPtr(iPos), typeof(EdiValueStc));
 						ReportNamesArr[i] = stcIdr.m_csValue;
 						csLogMessage += ReportNamesArr[i] + "\n";
 						iPos += Marshal.SizeOf(stcIdr);
@@ -1140,19 +1052,11 @@ namespace TorvoRo
 			catch (System.Threading.ThreadAbortException texc)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, "Tex: " + texc.Message, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = texc.Message;
-				oEx.csStack = texc.StackTrace;
 				throw;
 			}
 			catch (Exception oExcpt)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, oExcpt, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = oExcpt.Message;
-				oEx.csStack = oExcpt.StackTrace;
 				
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
@@ -1199,7 +1103,6 @@ namespace TorvoRo
 				for (Int32 i = 0; i < iCodesCount; i++)
 				{
 					csLogMessage += IdentifierArr[i] + "\n";
-					stcIdentifierArr[i] = new EdiValueStc();
 					stcIdentifierArr[i].m_csValue = IdentifierArr[i];
 				}
 			}
@@ -1251,19 +1154,11 @@ namespace TorvoRo
 			catch (System.Threading.ThreadAbortException texc)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, "Tex: " + texc.Message, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = texc.Message;
-				oEx.csStack = texc.StackTrace;
 				throw;
 			}
 			catch (Exception oExcpt)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, oExcpt, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = oExcpt.Message;
-				oEx.csStack = oExcpt.StackTrace;
 				
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
@@ -1322,8 +1217,7 @@ namespace TorvoRo
 					Int64 iPos = pNamesArr.ToInt64();
 					for (Int32 i = 0; i < iNamesCount; i++)
 					{
-						EdiValueStc stcTemp = new EdiValueStc();
-						stcTemp = (EdiValueStc) Marshal.PtrToStructure(new IntPtr(iPos), typeof(EdiValueStc));
+						EdiValueStc stcTemp = (EdiValueStc) Marshal.PtrToStructure(new IntPtr(iPos), typeof(EdiValueStc));
 						TransformNameArr[i] = stcTemp.m_csValue;
 						csLogMessage += TransformNameArr[i] + "\n";
 						iPos += Marshal.SizeOf(stcTemp);
@@ -1337,19 +1231,11 @@ namespace TorvoRo
 			catch (System.Threading.ThreadAbortException texc)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, "Tex: " + texc.Message, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = texc.Message;
-				oEx.csStack = texc.StackTrace;
 				throw;
 			}
 			catch (Exception oExcpt)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, oExcpt, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = oExcpt.Message;
-				oEx.csStack = oExcpt.StackTrace;
 				
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
@@ -1417,8 +1303,7 @@ namespace TorvoRo
 					Int64 iPos = pSectionArr.ToInt64();
 					for (Int32 i = 0; i < iSectionCount; i++)
 					{
-						EdiINetVertexStc stcStelementSectionPoint = new EdiINetVertexStc();
-						stcStelementSectionPoint = (EdiINetVertexStc) Marshal.PtrToStructure(new IntPtr(iPos), typeof(EdiINetVertexStc));
+						EdiINetVertexStc stcStelementSectionPoint = (EdiINetVertexStc) Marshal.PtrToStructure(new IntPtr(iPos), typeof(EdiINetVertexStc));
 						SectionArr[i] = new EdiINetVertex(stcStelementSectionPoint);
 						csLogMessage += SectionArr[i].ToString();
 						iPos += Marshal.SizeOf(stcStelementSectionPoint);
@@ -1432,19 +1317,11 @@ namespace TorvoRo
 			catch (System.Threading.ThreadAbortException texc)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, "Tex: " + texc.Message, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = texc.Message;
-				oEx.csStack = texc.StackTrace;
 				throw;
 			}
 			catch (Exception oExcpt)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, oExcpt, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = oExcpt.Message;
-				oEx.csStack = oExcpt.StackTrace;
 				
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
@@ -1511,19 +1388,11 @@ namespace TorvoRo
 			catch (System.Threading.ThreadAbortException texc)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, "Tex: " + texc.Message, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = texc.Message;
-				oEx.csStack = texc.StackTrace;
 				throw;
 			}
 			catch (Exception oExcpt)
 			{
 				GlobalElements.g_Logger.WriteLog(IOSRDebugLevel.Errors, oExcpt, iFlowKey);
-				IOSRFullErrorData oEx = new IOSRFullErrorData();
-				oEx.iRetCode = 1;
-				oEx.csMessage = oExcpt.Message;
-				oEx.csStack = oExcpt.StackTrace;
 				
 				//zly polaczenie - reinicjalizuj polaczenie
 				GlobalElements.g_ConnectPool.ReInitConnect(iIndex, IOSRConnectType.ioscDatabase, true);
