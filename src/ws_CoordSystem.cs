@@ -159,7 +159,7 @@ namespace TorvoRo
 				[MarshalAs(UnmanagedType.I4)]IOSRConnectType iIdx,
 				IntPtr pDB,
 				[MarshalAs(UnmanagedType.LPStr)]String BaseName,
-				out IntPtr pTrnasformNames,
+				out IntPtr pTransformNames,
 				[MarshalAs(UnmanagedType.I4)]out Int32 iSize,
 				ref IOSRFullErrorDataStc ErrInfo
 				);
@@ -1303,10 +1303,10 @@ namespace TorvoRo
 					Int64 iPos = pSectionArr.ToInt64();
 					for (Int32 i = 0; i < iSectionCount; i++)
 					{
-						EdiINetVertexStc stcStelementSectionPoint = (EdiINetVertexStc) Marshal.PtrToStructure(new IntPtr(iPos), typeof(EdiINetVertexStc));
-						SectionArr[i] = new EdiINetVertex(stcStelementSectionPoint);
+						EdiINetVertexStc stcSectionPoint = (EdiINetVertexStc) Marshal.PtrToStructure(new IntPtr(iPos), typeof(EdiINetVertexStc));
+						SectionArr[i] = new EdiINetVertex(stcSectionPoint);
 						csLogMessage += SectionArr[i].ToString();
-						iPos += Marshal.SizeOf(stcStelementSectionPoint);
+						iPos += Marshal.SizeOf(stcSectionPoint);
 					}
 				}
 				
